@@ -304,5 +304,748 @@ namespace GeneXus.Programs {
          RcdFound73 = 0;
          ScanKeyLoad0173( ) ;
       }
+
+      public facturaelectronica_bc( IGxContext context )
+      {
+         this.context = context;
+         initialize();
+      }
+
+      public void initialize( )
+      {
+         Gx_mode = "INS";
+         pr_default = new DataStoreProvider(context, new facturaelectronica_bc__default(), this);
+      }
+
+      protected void GetKey0173( )
+      {
+         /* Using cursor BC000130 */
+         pr_default.execute(28, new Object[] {A1EmpresaId, A2FEFechaAlta, A3FECabId});
+         if ( (pr_default.getStatus(28) != 101) )
+         {
+            RcdFound73 = 1;
+         }
+         else
+         {
+            RcdFound73 = 0;
+         }
+         pr_default.close(28);
+      }
+
+      protected void ZM0173( short GX_JID )
+      {
+         if ( GX_JID == -15 )
+         {
+            Z1EmpresaId = A1EmpresaId;
+            Z2FEFechaAlta = A2FEFechaAlta;
+            Z3FECabId = A3FECabId;
+         }
+      }
+
+      protected void standaloneModal( )
+      {
+      }
+
+      protected void Load0173( )
+      {
+         ZM0173( -15) ;
+      }
+
+      protected void InitializeNonKey0173( )
+      {
+         A4FEIDDocTipoCFE = 0;
+         A5FEIDDocSerie = "";
+         A6FEIDDocNro = 0;
+         A7FEIDDocFchEmis = DateTime.MinValue;
+         A8FEIDDocTipoTraslado = 0;
+         A9FEIDDocPeriodoDesde = DateTime.MinValue;
+         A10FEIDDocPeriodoHasta = DateTime.MinValue;
+         A11FEIDDocMntBruto = 0;
+         A12FEIDDocFmaPago = 0;
+         A13FEIDDocFchVenc = DateTime.MinValue;
+         A14FEEMIRUCEmisor = "";
+         A15FEEMIRznSoc = "";
+         A16FEEMINomComercial = "";
+         A17FEEMIGiroEmis = "";
+         A19FEEMICorreoEmisor = "";
+         A20FEEMIEmiSucursal = "";
+         A21FEEMICdgDGISucur = 0;
+         A22FEEMIDomFiscal = "";
+         A23FEEMICiudad = "";
+         A24FEEMIDepartamento = "";
+         A25FERECTipoDocRecep = 0;
+         A26FERECCodPaisRecep = "";
+         A27FERECDocRecep = "";
+         A28FERECRznSocRecep = "";
+         A29FERECDirRecep = "";
+         A30FERECCiudadRecep = "";
+         A31FERECDeptoRecep = "";
+         A32FERECCP = 0;
+         A33FERECInfoAdicional = "";
+         A34FETOTTpoMoneda = "";
+         A35FETOTTpoCambio = 0;
+         A36FETOTMntNoGrv = 0;
+         A37FETOTMntExpoyAsim = 0;
+         A38FETOTMntImpuestoPerc = 0;
+         A39FETOTMntIVaenSusp = 0;
+         A40FETOTMntNetoIvaTasaMin = 0;
+         A41FETOTMntNetoIVATasaBasica = 0;
+         A42FETOTMntNetoIVAOtra = 0;
+         A43FETOTIVATasaMin = 0;
+         A44FETOTIVATasaBasica = 0;
+         A45FETOTMntIVATasaMin = 0;
+         A46FETOTMntIVATasaBasica = 0;
+         A47FETOTMntIVAOtra = 0;
+         A48FETOTMntTotal = 0;
+         A49FETOTMntTotRetenido = 0;
+         A50FETOTCantLinDet = 0;
+         A54FETOTMontoNF = 0;
+         A55FETOTMntPagar = 0;
+         A102FECabTmstFirma = DateTime.MinValue;
+         A103FECabEstadoFactura = "";
+         A104FECabFechaResumen = DateTime.MinValue;
+         A105FECAEDnro = 0;
+         A106FECAEHnro = 0;
+         A107FECAENA = 0;
+         A108FECAEFA = DateTime.MinValue;
+         A109FECAEFVD = DateTime.MinValue;
+         A154FEError = "";
+         A156FEXMLFirmadoSinSobre = "";
+         A157SobreId = 0;
+         A179FEAdenda = "";
+         A180FECorreoReceptor = "";
+         A209FEXMLFirmadoSinSobreAdenda = "";
+         A224FECabAptaResumen = false;
+         A225FECabSuperaTope = false;
+         A231FEHash = "";
+         A232FEEstadoEntreEmpresas = "";
+         A236SobreEEId = 0;
+         A259FEQRLink = "";
+         A296FERECPaisRecep = "";
+         A297FERECLugarDestEnt = "";
+         A298FERECCompraId = "";
+         A310FEFacturaEsExterna = false;
+         A311FEIDDocClauVenta = "";
+         A312FEIDDocModVenta = 0;
+         A313FEIDDocViaTransp = 0;
+         A314FEQRImage = "";
+         A315FEQRImageName = "";
+         A316FEQRImageType = "";
+         A321FEFacturaIdUnico = "";
+         A324FEFacturaSincronizada = false;
+         A340FENroOrdId = 0;
+         A341FENroOrdIdEE = 0;
+         A344FEFinInterfase = false;
+         A378FEIDUnico = "";
+         A384FERespuestaConfirmada = false;
+         A403FECFRucEmisor = "";
+         A404FECFTipoDocMdte = 0;
+         A405FECFPais = "";
+         A406FECFDocMdte = "";
+         A407FECFNombreMdte = "";
+         A420FEPDF = "";
+         A421FEPDFName = "";
+         A422FEPDFType = "";
+         A426FECorreoReceptorPDF = "";
+         A427FECorreoReceptorPDFEnviado = false;
+         A428FECorreoReceptorMailMensajeID = "";
+         A433FETOTMntTotCredFisc = 0;
+         A435FEIDDocInfoAdicionalDoc = "";
+         A436FEEMIInfoAdicionalEmisor = "";
+         A493FEFacturaSincornizadaInstalaci = false;
+         A494FECompSolucionado = false;
+         A495FEIDDocOriginalTipoCFE = 0;
+         A496FEIDDocOriginalSerie = "";
+         A497FEIDDocOriginalNro = 0;
+         A500FECARUCEmisor = "";
+         A501FECATipoDocMdte = 0;
+         A502FECAPais = "";
+         A503FECADocMdte = "";
+         A504FECANombreMdte = "";
+         A505FECAEncriptada = "";
+         A512FECertificadoThumbPrint = "";
+         A513FEFacturaEnUso = false;
+         A516FEIDDOCIndIVAalDiaType = 0;
+         A517FEIDDOCSecProf = 0;
+         A518FEIDDOCIndPagCta3ros = 0;
+         A519FEIDDOCIndCobPropia = 0;
+         A520FEIDDOCIndPropiedadType = 0;
+         A521FEIDDOCTipoDocProp = 0;
+         A522FEIDDOCCodPaisProp = "";
+         A523FEIDDOCDocProp = "";
+         A524FEIDDOCDocPropExt = "";
+         A525FEIDDOCRznSocType = "";
+         A527FECAEEspecial = 0;
+         A528FECAECausalCAEEsp = 0;
+         A542FEFacturaEstacionTrabajo = "";
+         A543FEFacturaUsuarioGenera = "";
+         A571FEIDDocNroInterno = 0;
+         A572FEIDDocFchValor = DateTime.MinValue;
+         A587FEIDDOCIndCompraMEReventa = 0;
+         A613FEREPTpoCambio = 0;
+      }
+
+      protected void CONFIRM_010( )
+      {
+         if ( AnyError == 0 )
+         {
+            IsConfirmed = 1;
+         }
+      }
+
+      protected void ScanKeyLoad0173( )
+      {
+         sMode73 = Gx_mode;
+         Gx_mode = "DSP";
+         if ( ( pr_default.getStatus(39) != 101 ) )
+         {
+            RcdFound73 = 1;
+            A426FECorreoReceptorPDF = BC000141_A426FECorreoReceptorPDF[0];
+            n426FECorreoReceptorPDF = BC000141_n426FECorreoReceptorPDF[0];
+            A427FECorreoReceptorPDFEnviado = BC000141_A427FECorreoReceptorPDFEnviado[0];
+            n427FECorreoReceptorPDFEnviado = BC000141_n427FECorreoReceptorPDFEnviado[0];
+            A428FECorreoReceptorMailMensajeID = BC000141_A428FECorreoReceptorMailMensajeID[0];
+            n428FECorreoReceptorMailMensajeID = BC000141_n428FECorreoReceptorMailMensajeID[0];
+            A321FEFacturaIdUnico = BC000141_A321FEFacturaIdUnico[0];
+            n321FEFacturaIdUnico = BC000141_n321FEFacturaIdUnico[0];
+            A324FEFacturaSincronizada = BC000141_A324FEFacturaSincronizada[0];
+            n324FEFacturaSincronizada = BC000141_n324FEFacturaSincronizada[0];
+            A493FEFacturaSincornizadaInstalaci = BC000141_A493FEFacturaSincornizadaInstalaci[0];
+            n493FEFacturaSincornizadaInstalaci = BC000141_n493FEFacturaSincornizadaInstalaci[0];
+            A344FEFinInterfase = BC000141_A344FEFinInterfase[0];
+            n344FEFinInterfase = BC000141_n344FEFinInterfase[0];
+            A378FEIDUnico = BC000141_A378FEIDUnico[0];
+            n378FEIDUnico = BC000141_n378FEIDUnico[0];
+            A384FERespuestaConfirmada = BC000141_A384FERespuestaConfirmada[0];
+            n384FERespuestaConfirmada = BC000141_n384FERespuestaConfirmada[0];
+            A494FECompSolucionado = BC000141_A494FECompSolucionado[0];
+            n494FECompSolucionado = BC000141_n494FECompSolucionado[0];
+            A495FEIDDocOriginalTipoCFE = BC000141_A495FEIDDocOriginalTipoCFE[0];
+            n495FEIDDocOriginalTipoCFE = BC000141_n495FEIDDocOriginalTipoCFE[0];
+            A496FEIDDocOriginalSerie = BC000141_A496FEIDDocOriginalSerie[0];
+            n496FEIDDocOriginalSerie = BC000141_n496FEIDDocOriginalSerie[0];
+            A497FEIDDocOriginalNro = BC000141_A497FEIDDocOriginalNro[0];
+            n497FEIDDocOriginalNro = BC000141_n497FEIDDocOriginalNro[0];
+            A500FECARUCEmisor = BC000141_A500FECARUCEmisor[0];
+            n500FECARUCEmisor = BC000141_n500FECARUCEmisor[0];
+            A501FECATipoDocMdte = BC000141_A501FECATipoDocMdte[0];
+            n501FECATipoDocMdte = BC000141_n501FECATipoDocMdte[0];
+            A502FECAPais = BC000141_A502FECAPais[0];
+            n502FECAPais = BC000141_n502FECAPais[0];
+            A503FECADocMdte = BC000141_A503FECADocMdte[0];
+            n503FECADocMdte = BC000141_n503FECADocMdte[0];
+            A504FECANombreMdte = BC000141_A504FECANombreMdte[0];
+            n504FECANombreMdte = BC000141_n504FECANombreMdte[0];
+            A505FECAEncriptada = BC000141_A505FECAEncriptada[0];
+            n505FECAEncriptada = BC000141_n505FECAEncriptada[0];
+            A512FECertificadoThumbPrint = BC000141_A512FECertificadoThumbPrint[0];
+            n512FECertificadoThumbPrint = BC000141_n512FECertificadoThumbPrint[0];
+            A513FEFacturaEnUso = BC000141_A513FEFacturaEnUso[0];
+            n513FEFacturaEnUso = BC000141_n513FEFacturaEnUso[0];
+            A542FEFacturaEstacionTrabajo = BC000141_A542FEFacturaEstacionTrabajo[0];
+            n542FEFacturaEstacionTrabajo = BC000141_n542FEFacturaEstacionTrabajo[0];
+            A543FEFacturaUsuarioGenera = BC000141_A543FEFacturaUsuarioGenera[0];
+            n543FEFacturaUsuarioGenera = BC000141_n543FEFacturaUsuarioGenera[0];
+            A613FEREPTpoCambio = BC000141_A613FEREPTpoCambio[0];
+            n613FEREPTpoCambio = BC000141_n613FEREPTpoCambio[0];
+            A315FEQRImageName = BC000141_A315FEQRImageName[0];
+            n315FEQRImageName = BC000141_n315FEQRImageName[0];
+            A314FEQRImage_Filetype = A315FEQRImageName;
+            A422FEPDFType = BC000141_A422FEPDFType[0];
+            n422FEPDFType = BC000141_n422FEPDFType[0];
+            A420FEPDF_Filetype = A422FEPDFType;
+            A316FEQRImageType = BC000141_A316FEQRImageType[0];
+            n316FEQRImageType = BC000141_n316FEQRImageType[0];
+            A314FEQRImage_Filename = A316FEQRImageType;
+            A421FEPDFName = BC000141_A421FEPDFName[0];
+            n421FEPDFName = BC000141_n421FEPDFName[0];
+            A420FEPDF_Filename = A421FEPDFName;
+            A1EmpresaId = BC000141_A1EmpresaId[0];
+            A157SobreId = BC000141_A157SobreId[0];
+            n157SobreId = BC000141_n157SobreId[0];
+            A236SobreEEId = BC000141_A236SobreEEId[0];
+            n236SobreEEId = BC000141_n236SobreEEId[0];
+            A2FEFechaAlta = BC000141_A2FEFechaAlta[0];
+            A3FECabId = BC000141_A3FECabId[0];
+            A4FEIDDocTipoCFE = BC000141_A4FEIDDocTipoCFE[0];
+            n4FEIDDocTipoCFE = BC000141_n4FEIDDocTipoCFE[0];
+            A5FEIDDocSerie = BC000141_A5FEIDDocSerie[0];
+            n5FEIDDocSerie = BC000141_n5FEIDDocSerie[0];
+            A6FEIDDocNro = BC000141_A6FEIDDocNro[0];
+            n6FEIDDocNro = BC000141_n6FEIDDocNro[0];
+            A571FEIDDocNroInterno = BC000141_A571FEIDDocNroInterno[0];
+            n571FEIDDocNroInterno = BC000141_n571FEIDDocNroInterno[0];
+            A7FEIDDocFchEmis = BC000141_A7FEIDDocFchEmis[0];
+            n7FEIDDocFchEmis = BC000141_n7FEIDDocFchEmis[0];
+            A572FEIDDocFchValor = BC000141_A572FEIDDocFchValor[0];
+            n572FEIDDocFchValor = BC000141_n572FEIDDocFchValor[0];
+            A8FEIDDocTipoTraslado = BC000141_A8FEIDDocTipoTraslado[0];
+            n8FEIDDocTipoTraslado = BC000141_n8FEIDDocTipoTraslado[0];
+            A520FEIDDOCIndPropiedadType = BC000141_A520FEIDDOCIndPropiedadType[0];
+            n520FEIDDOCIndPropiedadType = BC000141_n520FEIDDOCIndPropiedadType[0];
+            A521FEIDDOCTipoDocProp = BC000141_A521FEIDDOCTipoDocProp[0];
+            n521FEIDDOCTipoDocProp = BC000141_n521FEIDDOCTipoDocProp[0];
+            A522FEIDDOCCodPaisProp = BC000141_A522FEIDDOCCodPaisProp[0];
+            n522FEIDDOCCodPaisProp = BC000141_n522FEIDDOCCodPaisProp[0];
+            A523FEIDDOCDocProp = BC000141_A523FEIDDOCDocProp[0];
+            n523FEIDDOCDocProp = BC000141_n523FEIDDOCDocProp[0];
+            A524FEIDDOCDocPropExt = BC000141_A524FEIDDOCDocPropExt[0];
+            n524FEIDDOCDocPropExt = BC000141_n524FEIDDOCDocPropExt[0];
+            A525FEIDDOCRznSocType = BC000141_A525FEIDDOCRznSocType[0];
+            n525FEIDDOCRznSocType = BC000141_n525FEIDDOCRznSocType[0];
+            A9FEIDDocPeriodoDesde = BC000141_A9FEIDDocPeriodoDesde[0];
+            n9FEIDDocPeriodoDesde = BC000141_n9FEIDDocPeriodoDesde[0];
+            A10FEIDDocPeriodoHasta = BC000141_A10FEIDDocPeriodoHasta[0];
+            n10FEIDDocPeriodoHasta = BC000141_n10FEIDDocPeriodoHasta[0];
+            A11FEIDDocMntBruto = BC000141_A11FEIDDocMntBruto[0];
+            n11FEIDDocMntBruto = BC000141_n11FEIDDocMntBruto[0];
+            A12FEIDDocFmaPago = BC000141_A12FEIDDocFmaPago[0];
+            n12FEIDDocFmaPago = BC000141_n12FEIDDocFmaPago[0];
+            A13FEIDDocFchVenc = BC000141_A13FEIDDocFchVenc[0];
+            n13FEIDDocFchVenc = BC000141_n13FEIDDocFchVenc[0];
+            A311FEIDDocClauVenta = BC000141_A311FEIDDocClauVenta[0];
+            n311FEIDDocClauVenta = BC000141_n311FEIDDocClauVenta[0];
+            A312FEIDDocModVenta = BC000141_A312FEIDDocModVenta[0];
+            n312FEIDDocModVenta = BC000141_n312FEIDDocModVenta[0];
+            A313FEIDDocViaTransp = BC000141_A313FEIDDocViaTransp[0];
+            n313FEIDDocViaTransp = BC000141_n313FEIDDocViaTransp[0];
+            A435FEIDDocInfoAdicionalDoc = BC000141_A435FEIDDocInfoAdicionalDoc[0];
+            n435FEIDDocInfoAdicionalDoc = BC000141_n435FEIDDocInfoAdicionalDoc[0];
+            A516FEIDDOCIndIVAalDiaType = BC000141_A516FEIDDOCIndIVAalDiaType[0];
+            n516FEIDDOCIndIVAalDiaType = BC000141_n516FEIDDOCIndIVAalDiaType[0];
+            A517FEIDDOCSecProf = BC000141_A517FEIDDOCSecProf[0];
+            n517FEIDDOCSecProf = BC000141_n517FEIDDOCSecProf[0];
+            A518FEIDDOCIndPagCta3ros = BC000141_A518FEIDDOCIndPagCta3ros[0];
+            n518FEIDDOCIndPagCta3ros = BC000141_n518FEIDDOCIndPagCta3ros[0];
+            A519FEIDDOCIndCobPropia = BC000141_A519FEIDDOCIndCobPropia[0];
+            n519FEIDDOCIndCobPropia = BC000141_n519FEIDDOCIndCobPropia[0];
+            A587FEIDDOCIndCompraMEReventa = BC000141_A587FEIDDOCIndCompraMEReventa[0];
+            n587FEIDDOCIndCompraMEReventa = BC000141_n587FEIDDOCIndCompraMEReventa[0];
+            A14FEEMIRUCEmisor = BC000141_A14FEEMIRUCEmisor[0];
+            n14FEEMIRUCEmisor = BC000141_n14FEEMIRUCEmisor[0];
+            A15FEEMIRznSoc = BC000141_A15FEEMIRznSoc[0];
+            n15FEEMIRznSoc = BC000141_n15FEEMIRznSoc[0];
+            A16FEEMINomComercial = BC000141_A16FEEMINomComercial[0];
+            n16FEEMINomComercial = BC000141_n16FEEMINomComercial[0];
+            A17FEEMIGiroEmis = BC000141_A17FEEMIGiroEmis[0];
+            n17FEEMIGiroEmis = BC000141_n17FEEMIGiroEmis[0];
+            A19FEEMICorreoEmisor = BC000141_A19FEEMICorreoEmisor[0];
+            n19FEEMICorreoEmisor = BC000141_n19FEEMICorreoEmisor[0];
+            A20FEEMIEmiSucursal = BC000141_A20FEEMIEmiSucursal[0];
+            n20FEEMIEmiSucursal = BC000141_n20FEEMIEmiSucursal[0];
+            A21FEEMICdgDGISucur = BC000141_A21FEEMICdgDGISucur[0];
+            n21FEEMICdgDGISucur = BC000141_n21FEEMICdgDGISucur[0];
+            A22FEEMIDomFiscal = BC000141_A22FEEMIDomFiscal[0];
+            n22FEEMIDomFiscal = BC000141_n22FEEMIDomFiscal[0];
+            A23FEEMICiudad = BC000141_A23FEEMICiudad[0];
+            n23FEEMICiudad = BC000141_n23FEEMICiudad[0];
+            A24FEEMIDepartamento = BC000141_A24FEEMIDepartamento[0];
+            n24FEEMIDepartamento = BC000141_n24FEEMIDepartamento[0];
+            A436FEEMIInfoAdicionalEmisor = BC000141_A436FEEMIInfoAdicionalEmisor[0];
+            n436FEEMIInfoAdicionalEmisor = BC000141_n436FEEMIInfoAdicionalEmisor[0];
+            A25FERECTipoDocRecep = BC000141_A25FERECTipoDocRecep[0];
+            n25FERECTipoDocRecep = BC000141_n25FERECTipoDocRecep[0];
+            A26FERECCodPaisRecep = BC000141_A26FERECCodPaisRecep[0];
+            n26FERECCodPaisRecep = BC000141_n26FERECCodPaisRecep[0];
+            A27FERECDocRecep = BC000141_A27FERECDocRecep[0];
+            n27FERECDocRecep = BC000141_n27FERECDocRecep[0];
+            A28FERECRznSocRecep = BC000141_A28FERECRznSocRecep[0];
+            n28FERECRznSocRecep = BC000141_n28FERECRznSocRecep[0];
+            A29FERECDirRecep = BC000141_A29FERECDirRecep[0];
+            n29FERECDirRecep = BC000141_n29FERECDirRecep[0];
+            A30FERECCiudadRecep = BC000141_A30FERECCiudadRecep[0];
+            n30FERECCiudadRecep = BC000141_n30FERECCiudadRecep[0];
+            A31FERECDeptoRecep = BC000141_A31FERECDeptoRecep[0];
+            n31FERECDeptoRecep = BC000141_n31FERECDeptoRecep[0];
+            A296FERECPaisRecep = BC000141_A296FERECPaisRecep[0];
+            n296FERECPaisRecep = BC000141_n296FERECPaisRecep[0];
+            A32FERECCP = BC000141_A32FERECCP[0];
+            n32FERECCP = BC000141_n32FERECCP[0];
+            A33FERECInfoAdicional = BC000141_A33FERECInfoAdicional[0];
+            n33FERECInfoAdicional = BC000141_n33FERECInfoAdicional[0];
+            A297FERECLugarDestEnt = BC000141_A297FERECLugarDestEnt[0];
+            n297FERECLugarDestEnt = BC000141_n297FERECLugarDestEnt[0];
+            A298FERECCompraId = BC000141_A298FERECCompraId[0];
+            n298FERECCompraId = BC000141_n298FERECCompraId[0];
+            A34FETOTTpoMoneda = BC000141_A34FETOTTpoMoneda[0];
+            n34FETOTTpoMoneda = BC000141_n34FETOTTpoMoneda[0];
+            A35FETOTTpoCambio = BC000141_A35FETOTTpoCambio[0];
+            n35FETOTTpoCambio = BC000141_n35FETOTTpoCambio[0];
+            A36FETOTMntNoGrv = BC000141_A36FETOTMntNoGrv[0];
+            n36FETOTMntNoGrv = BC000141_n36FETOTMntNoGrv[0];
+            A37FETOTMntExpoyAsim = BC000141_A37FETOTMntExpoyAsim[0];
+            n37FETOTMntExpoyAsim = BC000141_n37FETOTMntExpoyAsim[0];
+            A38FETOTMntImpuestoPerc = BC000141_A38FETOTMntImpuestoPerc[0];
+            n38FETOTMntImpuestoPerc = BC000141_n38FETOTMntImpuestoPerc[0];
+            A39FETOTMntIVaenSusp = BC000141_A39FETOTMntIVaenSusp[0];
+            n39FETOTMntIVaenSusp = BC000141_n39FETOTMntIVaenSusp[0];
+            A40FETOTMntNetoIvaTasaMin = BC000141_A40FETOTMntNetoIvaTasaMin[0];
+            n40FETOTMntNetoIvaTasaMin = BC000141_n40FETOTMntNetoIvaTasaMin[0];
+            A41FETOTMntNetoIVATasaBasica = BC000141_A41FETOTMntNetoIVATasaBasica[0];
+            n41FETOTMntNetoIVATasaBasica = BC000141_n41FETOTMntNetoIVATasaBasica[0];
+            A42FETOTMntNetoIVAOtra = BC000141_A42FETOTMntNetoIVAOtra[0];
+            n42FETOTMntNetoIVAOtra = BC000141_n42FETOTMntNetoIVAOtra[0];
+            A43FETOTIVATasaMin = BC000141_A43FETOTIVATasaMin[0];
+            n43FETOTIVATasaMin = BC000141_n43FETOTIVATasaMin[0];
+            A44FETOTIVATasaBasica = BC000141_A44FETOTIVATasaBasica[0];
+            n44FETOTIVATasaBasica = BC000141_n44FETOTIVATasaBasica[0];
+            A45FETOTMntIVATasaMin = BC000141_A45FETOTMntIVATasaMin[0];
+            n45FETOTMntIVATasaMin = BC000141_n45FETOTMntIVATasaMin[0];
+            A46FETOTMntIVATasaBasica = BC000141_A46FETOTMntIVATasaBasica[0];
+            n46FETOTMntIVATasaBasica = BC000141_n46FETOTMntIVATasaBasica[0];
+            A47FETOTMntIVAOtra = BC000141_A47FETOTMntIVAOtra[0];
+            n47FETOTMntIVAOtra = BC000141_n47FETOTMntIVAOtra[0];
+            A48FETOTMntTotal = BC000141_A48FETOTMntTotal[0];
+            n48FETOTMntTotal = BC000141_n48FETOTMntTotal[0];
+            A49FETOTMntTotRetenido = BC000141_A49FETOTMntTotRetenido[0];
+            n49FETOTMntTotRetenido = BC000141_n49FETOTMntTotRetenido[0];
+            A433FETOTMntTotCredFisc = BC000141_A433FETOTMntTotCredFisc[0];
+            n433FETOTMntTotCredFisc = BC000141_n433FETOTMntTotCredFisc[0];
+            A50FETOTCantLinDet = BC000141_A50FETOTCantLinDet[0];
+            n50FETOTCantLinDet = BC000141_n50FETOTCantLinDet[0];
+            A54FETOTMontoNF = BC000141_A54FETOTMontoNF[0];
+            n54FETOTMontoNF = BC000141_n54FETOTMontoNF[0];
+            A55FETOTMntPagar = BC000141_A55FETOTMntPagar[0];
+            n55FETOTMntPagar = BC000141_n55FETOTMntPagar[0];
+            A102FECabTmstFirma = BC000141_A102FECabTmstFirma[0];
+            n102FECabTmstFirma = BC000141_n102FECabTmstFirma[0];
+            A103FECabEstadoFactura = BC000141_A103FECabEstadoFactura[0];
+            n103FECabEstadoFactura = BC000141_n103FECabEstadoFactura[0];
+            A224FECabAptaResumen = BC000141_A224FECabAptaResumen[0];
+            n224FECabAptaResumen = BC000141_n224FECabAptaResumen[0];
+            A104FECabFechaResumen = BC000141_A104FECabFechaResumen[0];
+            n104FECabFechaResumen = BC000141_n104FECabFechaResumen[0];
+            A225FECabSuperaTope = BC000141_A225FECabSuperaTope[0];
+            n225FECabSuperaTope = BC000141_n225FECabSuperaTope[0];
+            A107FECAENA = BC000141_A107FECAENA[0];
+            n107FECAENA = BC000141_n107FECAENA[0];
+            A105FECAEDnro = BC000141_A105FECAEDnro[0];
+            n105FECAEDnro = BC000141_n105FECAEDnro[0];
+            A106FECAEHnro = BC000141_A106FECAEHnro[0];
+            n106FECAEHnro = BC000141_n106FECAEHnro[0];
+            A108FECAEFA = BC000141_A108FECAEFA[0];
+            n108FECAEFA = BC000141_n108FECAEFA[0];
+            A109FECAEFVD = BC000141_A109FECAEFVD[0];
+            n109FECAEFVD = BC000141_n109FECAEFVD[0];
+            A527FECAEEspecial = BC000141_A527FECAEEspecial[0];
+            n527FECAEEspecial = BC000141_n527FECAEEspecial[0];
+            A528FECAECausalCAEEsp = BC000141_A528FECAECausalCAEEsp[0];
+            n528FECAECausalCAEEsp = BC000141_n528FECAECausalCAEEsp[0];
+            A403FECFRucEmisor = BC000141_A403FECFRucEmisor[0];
+            n403FECFRucEmisor = BC000141_n403FECFRucEmisor[0];
+            A404FECFTipoDocMdte = BC000141_A404FECFTipoDocMdte[0];
+            n404FECFTipoDocMdte = BC000141_n404FECFTipoDocMdte[0];
+            A405FECFPais = BC000141_A405FECFPais[0];
+            n405FECFPais = BC000141_n405FECFPais[0];
+            A406FECFDocMdte = BC000141_A406FECFDocMdte[0];
+            n406FECFDocMdte = BC000141_n406FECFDocMdte[0];
+            A407FECFNombreMdte = BC000141_A407FECFNombreMdte[0];
+            n407FECFNombreMdte = BC000141_n407FECFNombreMdte[0];
+            A154FEError = BC000141_A154FEError[0];
+            n154FEError = BC000141_n154FEError[0];
+            A156FEXMLFirmadoSinSobre = BC000141_A156FEXMLFirmadoSinSobre[0];
+            n156FEXMLFirmadoSinSobre = BC000141_n156FEXMLFirmadoSinSobre[0];
+            A209FEXMLFirmadoSinSobreAdenda = BC000141_A209FEXMLFirmadoSinSobreAdenda[0];
+            n209FEXMLFirmadoSinSobreAdenda = BC000141_n209FEXMLFirmadoSinSobreAdenda[0];
+            A340FENroOrdId = BC000141_A340FENroOrdId[0];
+            n340FENroOrdId = BC000141_n340FENroOrdId[0];
+            A341FENroOrdIdEE = BC000141_A341FENroOrdIdEE[0];
+            n341FENroOrdIdEE = BC000141_n341FENroOrdIdEE[0];
+            A179FEAdenda = BC000141_A179FEAdenda[0];
+            n179FEAdenda = BC000141_n179FEAdenda[0];
+            A180FECorreoReceptor = BC000141_A180FECorreoReceptor[0];
+            n180FECorreoReceptor = BC000141_n180FECorreoReceptor[0];
+            A231FEHash = BC000141_A231FEHash[0];
+            n231FEHash = BC000141_n231FEHash[0];
+            A259FEQRLink = BC000141_A259FEQRLink[0];
+            n259FEQRLink = BC000141_n259FEQRLink[0];
+            A232FEEstadoEntreEmpresas = BC000141_A232FEEstadoEntreEmpresas[0];
+            n232FEEstadoEntreEmpresas = BC000141_n232FEEstadoEntreEmpresas[0];
+            A310FEFacturaEsExterna = BC000141_A310FEFacturaEsExterna[0];
+            n310FEFacturaEsExterna = BC000141_n310FEFacturaEsExterna[0];
+            A314FEQRImage = BC000141_A314FEQRImage[0];
+            n314FEQRImage = BC000141_n314FEQRImage[0];
+            A420FEPDF = BC000141_A420FEPDF[0];
+            n420FEPDF = BC000141_n420FEPDF[0];
+         }
+         Gx_mode = sMode73;
+      }
+
+      protected void ScanKeyEnd0173( )
+      {
+         pr_default.close(39);
+      }
+
+      public void LoadKey( Object[] obj )
+      {
+         A1EmpresaId = (short)getParm(obj,0);
+         A2FEFechaAlta = (DateTime)getParm(obj,1);
+         A3FECabId = (long)getParm(obj,2);
+         AnyError = 0;
+         getEqualNoModal( ) ;
+         if ( RcdFound73 == 0 )
+         {
+            AnyError = 1;
+         }
+      }
+
+      public string GetMode( )
+      {
+         return Gx_mode ;
+      }
+
+      public short Errors( )
+      {
+         return AnyError ;
+      }
+
+      private short A1EmpresaId, A4FEIDDocTipoCFE, A8FEIDDocTipoTraslado, A11FEIDDocMntBruto, A12FEIDDocFmaPago,
+         A25FERECTipoDocRecep, A50FETOTCantLinDet, A312FEIDDocModVenta, A313FEIDDocViaTransp, A404FECFTipoDocMdte,
+         A495FEIDDocOriginalTipoCFE, A501FECATipoDocMdte, A516FEIDDOCIndIVAalDiaType, A517FEIDDOCSecProf,
+         A518FEIDDOCIndPagCta3ros, A519FEIDDOCIndCobPropia, A520FEIDDOCIndPropiedadType, A521FEIDDOCTipoDocProp,
+         A527FECAEEspecial, A528FECAECausalCAEEsp, A587FEIDDOCIndCompraMEReventa, Z1EmpresaId, RcdFound73, AnyError,
+         IsConfirmed ;
+      private long A3FECabId, A6FEIDDocNro, A21FEEMICdgDGISucur, A32FERECCP, A105FECAEDnro, A106FECAEHnro, A107FECAENA,
+         A157SobreId, A236SobreEEId, A340FENroOrdId, A341FENroOrdIdEE, A497FEIDDocOriginalNro, A571FEIDDocNroInterno,
+         Z3FECabId ;
+      private decimal A35FETOTTpoCambio, A36FETOTMntNoGrv, A37FETOTMntExpoyAsim, A38FETOTMntImpuestoPerc,
+         A39FETOTMntIVaenSusp, A40FETOTMntNetoIvaTasaMin, A41FETOTMntNetoIVATasaBasica, A42FETOTMntNetoIVAOtra,
+         A43FETOTIVATasaMin, A44FETOTIVATasaBasica, A45FETOTMntIVATasaMin, A46FETOTMntIVATasaBasica, A47FETOTMntIVAOtra,
+         A48FETOTMntTotal, A49FETOTMntTotRetenido, A54FETOTMontoNF, A55FETOTMntPagar, A433FETOTMntTotCredFisc,
+         A613FEREPTpoCambio ;
+      private bool A224FECabAptaResumen, A225FECabSuperaTope, A310FEFacturaEsExterna, A324FEFacturaSincronizada,
+         A344FEFinInterfase, A384FERespuestaConfirmada, A427FECorreoReceptorPDFEnviado,
+         A493FEFacturaSincornizadaInstalaci, A494FECompSolucionado, A513FEFacturaEnUso ;
+      private string A5FEIDDocSerie, A14FEEMIRUCEmisor, A15FEEMIRznSoc, A16FEEMINomComercial, A17FEEMIGiroEmis,
+         A19FEEMICorreoEmisor, A20FEEMIEmiSucursal, A22FEEMIDomFiscal, A23FEEMICiudad, A24FEEMIDepartamento,
+         A26FERECCodPaisRecep, A27FERECDocRecep, A28FERECRznSocRecep, A29FERECDirRecep, A30FERECCiudadRecep,
+         A31FERECDeptoRecep, A33FERECInfoAdicional, A34FETOTTpoMoneda, A103FECabEstadoFactura, A154FEError,
+         A156FEXMLFirmadoSinSobre, A179FEAdenda, A180FECorreoReceptor, A209FEXMLFirmadoSinSobreAdenda, A231FEHash,
+         A232FEEstadoEntreEmpresas, A259FEQRLink, A296FERECPaisRecep, A297FERECLugarDestEnt, A298FERECCompraId,
+         A311FEIDDocClauVenta, A314FEQRImage, A315FEQRImageName, A316FEQRImageType, A321FEFacturaIdUnico, A378FEIDUnico,
+         A403FECFRucEmisor, A405FECFPais, A406FECFDocMdte, A407FECFNombreMdte, A420FEPDF, A421FEPDFName, A422FEPDFType,
+         A426FECorreoReceptorPDF, A428FECorreoReceptorMailMensajeID, A435FEIDDocInfoAdicionalDoc,
+         A436FEEMIInfoAdicionalEmisor, A496FEIDDocOriginalSerie, A500FECARUCEmisor, A502FECAPais, A503FECADocMdte,
+         A504FECANombreMdte, A505FECAEncriptada, A512FECertificadoThumbPrint, A522FEIDDOCCodPaisProp,
+         A523FEIDDOCDocProp, A524FEIDDOCDocPropExt, A525FEIDDOCRznSocType, A542FEFacturaEstacionTrabajo,
+         A543FEFacturaUsuarioGenera, A314FEQRImage_Filetype, A314FEQRImage_Filename, A420FEPDF_Filetype,
+         A420FEPDF_Filename, sMode73, Gx_mode ;
+      private DateTime A2FEFechaAlta, A7FEIDDocFchEmis, A9FEIDDocPeriodoDesde, A10FEIDDocPeriodoHasta,
+         A13FEIDDocFchVenc, A102FECabTmstFirma, A104FECabFechaResumen, A108FECAEFA, A109FECAEFVD, A572FEIDDocFchValor,
+         Z2FEFechaAlta ;
+      private bool n4FEIDDocTipoCFE, n5FEIDDocSerie, n6FEIDDocNro, n7FEIDDocFchEmis, n8FEIDDocTipoTraslado,
+         n9FEIDDocPeriodoDesde, n10FEIDDocPeriodoHasta, n11FEIDDocMntBruto, n12FEIDDocFmaPago, n13FEIDDocFchVenc,
+         n14FEEMIRUCEmisor, n15FEEMIRznSoc, n16FEEMINomComercial, n17FEEMIGiroEmis, n19FEEMICorreoEmisor,
+         n20FEEMIEmiSucursal, n21FEEMICdgDGISucur, n22FEEMIDomFiscal, n23FEEMICiudad, n24FEEMIDepartamento,
+         n25FERECTipoDocRecep, n26FERECCodPaisRecep, n27FERECDocRecep, n28FERECRznSocRecep, n29FERECDirRecep,
+         n30FERECCiudadRecep, n31FERECDeptoRecep, n32FERECCP, n33FERECInfoAdicional, n34FETOTTpoMoneda,
+         n35FETOTTpoCambio, n36FETOTMntNoGrv, n37FETOTMntExpoyAsim, n38FETOTMntImpuestoPerc, n39FETOTMntIVaenSusp,
+         n40FETOTMntNetoIvaTasaMin, n41FETOTMntNetoIVATasaBasica, n42FETOTMntNetoIVAOtra, n43FETOTIVATasaMin,
+         n44FETOTIVATasaBasica, n45FETOTMntIVATasaMin, n46FETOTMntIVATasaBasica, n47FETOTMntIVAOtra, n48FETOTMntTotal,
+         n49FETOTMntTotRetenido, n50FETOTCantLinDet, n54FETOTMontoNF, n55FETOTMntPagar, n102FECabTmstFirma,
+         n103FECabEstadoFactura, n104FECabFechaResumen, n105FECAEDnro, n106FECAEHnro, n107FECAENA, n108FECAEFA,
+         n109FECAEFVD, n154FEError, n156FEXMLFirmadoSinSobre, n157SobreId, n179FEAdenda, n180FECorreoReceptor,
+         n209FEXMLFirmadoSinSobreAdenda, n224FECabAptaResumen, n225FECabSuperaTope, n231FEHash,
+         n232FEEstadoEntreEmpresas, n236SobreEEId, n259FEQRLink, n296FERECPaisRecep, n297FERECLugarDestEnt,
+         n298FERECCompraId, n310FEFacturaEsExterna, n311FEIDDocClauVenta, n312FEIDDocModVenta, n313FEIDDocViaTransp,
+         n314FEQRImage, n315FEQRImageName, n316FEQRImageType, n321FEFacturaIdUnico, n324FEFacturaSincronizada,
+         n340FENroOrdId, n341FENroOrdIdEE, n344FEFinInterfase, n378FEIDUnico, n384FERespuestaConfirmada,
+         n403FECFRucEmisor, n404FECFTipoDocMdte, n405FECFPais, n406FECFDocMdte, n407FECFNombreMdte, n420FEPDF,
+         n421FEPDFName, n422FEPDFType, n426FECorreoReceptorPDF, n427FECorreoReceptorPDFEnviado,
+         n428FECorreoReceptorMailMensajeID, n433FETOTMntTotCredFisc, n435FEIDDocInfoAdicionalDoc,
+         n436FEEMIInfoAdicionalEmisor, n493FEFacturaSincornizadaInstalaci, n494FECompSolucionado,
+         n495FEIDDocOriginalTipoCFE, n496FEIDDocOriginalSerie, n497FEIDDocOriginalNro, n500FECARUCEmisor,
+         n501FECATipoDocMdte, n502FECAPais, n503FECADocMdte, n504FECANombreMdte, n505FECAEncriptada,
+         n512FECertificadoThumbPrint, n513FEFacturaEnUso, n516FEIDDOCIndIVAalDiaType, n517FEIDDOCSecProf,
+         n518FEIDDOCIndPagCta3ros, n519FEIDDOCIndCobPropia, n520FEIDDOCIndPropiedadType, n521FEIDDOCTipoDocProp,
+         n522FEIDDOCCodPaisProp, n523FEIDDOCDocProp, n524FEIDDOCDocPropExt, n525FEIDDOCRznSocType, n527FECAEEspecial,
+         n528FECAECausalCAEEsp, n542FEFacturaEstacionTrabajo, n543FEFacturaUsuarioGenera, n571FEIDDocNroInterno,
+         n572FEIDDocFchValor, n587FEIDDOCIndCompraMEReventa, n613FEREPTpoCambio ;
+      private short[] BC000129_A1EmpresaId, BC000129_A4FEIDDocTipoCFE, BC000129_A8FEIDDocTipoTraslado,
+         BC000129_A11FEIDDocMntBruto, BC000129_A12FEIDDocFmaPago, BC000129_A25FERECTipoDocRecep,
+         BC000129_A50FETOTCantLinDet, BC000129_A312FEIDDocModVenta, BC000129_A313FEIDDocViaTransp,
+         BC000129_A404FECFTipoDocMdte, BC000129_A495FEIDDocOriginalTipoCFE, BC000129_A501FECATipoDocMdte,
+         BC000129_A516FEIDDOCIndIVAalDiaType, BC000129_A517FEIDDOCSecProf, BC000129_A518FEIDDOCIndPagCta3ros,
+         BC000129_A519FEIDDOCIndCobPropia, BC000129_A520FEIDDOCIndPropiedadType, BC000129_A521FEIDDOCTipoDocProp,
+         BC000129_A527FECAEEspecial, BC000129_A528FECAECausalCAEEsp, BC000129_A587FEIDDOCIndCompraMEReventa ;
+      private long[] BC000129_A3FECabId, BC000129_A6FEIDDocNro, BC000129_A21FEEMICdgDGISucur, BC000129_A32FERECCP,
+         BC000129_A105FECAEDnro, BC000129_A106FECAEHnro, BC000129_A107FECAENA, BC000129_A157SobreId,
+         BC000129_A236SobreEEId, BC000129_A340FENroOrdId, BC000129_A341FENroOrdIdEE, BC000129_A497FEIDDocOriginalNro,
+         BC000129_A571FEIDDocNroInterno ;
+      private decimal[] BC000129_A35FETOTTpoCambio, BC000129_A36FETOTMntNoGrv, BC000129_A37FETOTMntExpoyAsim,
+         BC000129_A38FETOTMntImpuestoPerc, BC000129_A39FETOTMntIVaenSusp, BC000129_A40FETOTMntNetoIvaTasaMin,
+         BC000129_A41FETOTMntNetoIVATasaBasica, BC000129_A42FETOTMntNetoIVAOtra, BC000129_A43FETOTIVATasaMin,
+         BC000129_A44FETOTIVATasaBasica, BC000129_A45FETOTMntIVATasaMin, BC000129_A46FETOTMntIVATasaBasica,
+         BC000129_A47FETOTMntIVAOtra, BC000129_A48FETOTMntTotal, BC000129_A49FETOTMntTotRetenido,
+         BC000129_A54FETOTMontoNF, BC000129_A55FETOTMntPagar, BC000129_A433FETOTMntTotCredFisc,
+         BC000129_A613FEREPTpoCambio ;
+      private bool[] BC000129_A224FECabAptaResumen, BC000129_A225FECabSuperaTope, BC000129_A310FEFacturaEsExterna,
+         BC000129_A324FEFacturaSincronizada, BC000129_A344FEFinInterfase, BC000129_A384FERespuestaConfirmada,
+         BC000129_A427FECorreoReceptorPDFEnviado, BC000129_A493FEFacturaSincornizadaInstalaci,
+         BC000129_A494FECompSolucionado, BC000129_A513FEFacturaEnUso ;
+      private string[] BC000129_A5FEIDDocSerie, BC000129_A14FEEMIRUCEmisor, BC000129_A15FEEMIRznSoc,
+         BC000129_A16FEEMINomComercial, BC000129_A17FEEMIGiroEmis, BC000129_A19FEEMICorreoEmisor,
+         BC000129_A20FEEMIEmiSucursal, BC000129_A22FEEMIDomFiscal, BC000129_A23FEEMICiudad,
+         BC000129_A24FEEMIDepartamento, BC000129_A26FERECCodPaisRecep, BC000129_A27FERECDocRecep,
+         BC000129_A28FERECRznSocRecep, BC000129_A29FERECDirRecep, BC000129_A30FERECCiudadRecep,
+         BC000129_A31FERECDeptoRecep, BC000129_A33FERECInfoAdicional, BC000129_A34FETOTTpoMoneda,
+         BC000129_A103FECabEstadoFactura, BC000129_A154FEError, BC000129_A156FEXMLFirmadoSinSobre,
+         BC000129_A179FEAdenda, BC000129_A180FECorreoReceptor, BC000129_A209FEXMLFirmadoSinSobreAdenda,
+         BC000129_A231FEHash, BC000129_A232FEEstadoEntreEmpresas, BC000129_A259FEQRLink, BC000129_A296FERECPaisRecep,
+         BC000129_A297FERECLugarDestEnt, BC000129_A298FERECCompraId, BC000129_A311FEIDDocClauVenta,
+         BC000129_A314FEQRImage, BC000129_A315FEQRImageName, BC000129_A316FEQRImageType, BC000129_A321FEFacturaIdUnico,
+         BC000129_A378FEIDUnico, BC000129_A403FECFRucEmisor, BC000129_A405FECFPais, BC000129_A406FECFDocMdte,
+         BC000129_A407FECFNombreMdte, BC000129_A420FEPDF, BC000129_A421FEPDFName, BC000129_A422FEPDFType,
+         BC000129_A426FECorreoReceptorPDF, BC000129_A428FECorreoReceptorMailMensajeID,
+         BC000129_A435FEIDDocInfoAdicionalDoc, BC000129_A436FEEMIInfoAdicionalEmisor, BC000129_A496FEIDDocOriginalSerie,
+         BC000129_A500FECARUCEmisor, BC000129_A502FECAPais, BC000129_A503FECADocMdte, BC000129_A504FECANombreMdte,
+         BC000129_A505FECAEncriptada, BC000129_A512FECertificadoThumbPrint, BC000129_A522FEIDDOCCodPaisProp,
+         BC000129_A523FEIDDOCDocProp, BC000129_A524FEIDDOCDocPropExt, BC000129_A525FEIDDOCRznSocType,
+         BC000129_A542FEFacturaEstacionTrabajo, BC000129_A543FEFacturaUsuarioGenera ;
+      private DateTime[] BC000129_A2FEFechaAlta, BC000129_A7FEIDDocFchEmis, BC000129_A9FEIDDocPeriodoDesde,
+         BC000129_A10FEIDDocPeriodoHasta, BC000129_A13FEIDDocFchVenc, BC000129_A102FECabTmstFirma,
+         BC000129_A104FECabFechaResumen, BC000129_A108FECAEFA, BC000129_A109FECAEFVD, BC000129_A572FEIDDocFchValor ;
+      private bool[] BC000129_n4FEIDDocTipoCFE, BC000129_n5FEIDDocSerie, BC000129_n6FEIDDocNro,
+         BC000129_n7FEIDDocFchEmis, BC000129_n8FEIDDocTipoTraslado, BC000129_n9FEIDDocPeriodoDesde,
+         BC000129_n10FEIDDocPeriodoHasta, BC000129_n11FEIDDocMntBruto, BC000129_n12FEIDDocFmaPago,
+         BC000129_n13FEIDDocFchVenc, BC000129_n14FEEMIRUCEmisor, BC000129_n15FEEMIRznSoc, BC000129_n16FEEMINomComercial,
+         BC000129_n17FEEMIGiroEmis, BC000129_n19FEEMICorreoEmisor, BC000129_n20FEEMIEmiSucursal,
+         BC000129_n21FEEMICdgDGISucur, BC000129_n22FEEMIDomFiscal, BC000129_n23FEEMICiudad,
+         BC000129_n24FEEMIDepartamento, BC000129_n25FERECTipoDocRecep, BC000129_n26FERECCodPaisRecep,
+         BC000129_n27FERECDocRecep, BC000129_n28FERECRznSocRecep, BC000129_n29FERECDirRecep,
+         BC000129_n30FERECCiudadRecep, BC000129_n31FERECDeptoRecep, BC000129_n32FERECCP, BC000129_n33FERECInfoAdicional,
+         BC000129_n34FETOTTpoMoneda, BC000129_n35FETOTTpoCambio, BC000129_n36FETOTMntNoGrv,
+         BC000129_n37FETOTMntExpoyAsim, BC000129_n38FETOTMntImpuestoPerc, BC000129_n39FETOTMntIVaenSusp,
+         BC000129_n40FETOTMntNetoIvaTasaMin, BC000129_n41FETOTMntNetoIVATasaBasica, BC000129_n42FETOTMntNetoIVAOtra,
+         BC000129_n43FETOTIVATasaMin, BC000129_n44FETOTIVATasaBasica, BC000129_n45FETOTMntIVATasaMin,
+         BC000129_n46FETOTMntIVATasaBasica, BC000129_n47FETOTMntIVAOtra, BC000129_n48FETOTMntTotal,
+         BC000129_n49FETOTMntTotRetenido, BC000129_n50FETOTCantLinDet, BC000129_n54FETOTMontoNF,
+         BC000129_n55FETOTMntPagar, BC000129_n102FECabTmstFirma, BC000129_n103FECabEstadoFactura,
+         BC000129_n104FECabFechaResumen, BC000129_n105FECAEDnro, BC000129_n106FECAEHnro, BC000129_n107FECAENA,
+         BC000129_n108FECAEFA, BC000129_n109FECAEFVD, BC000129_n154FEError, BC000129_n156FEXMLFirmadoSinSobre,
+         BC000129_n157SobreId, BC000129_n179FEAdenda, BC000129_n180FECorreoReceptor,
+         BC000129_n209FEXMLFirmadoSinSobreAdenda, BC000129_n224FECabAptaResumen, BC000129_n225FECabSuperaTope,
+         BC000129_n231FEHash, BC000129_n232FEEstadoEntreEmpresas, BC000129_n236SobreEEId, BC000129_n259FEQRLink,
+         BC000129_n296FERECPaisRecep, BC000129_n297FERECLugarDestEnt, BC000129_n298FERECCompraId,
+         BC000129_n310FEFacturaEsExterna, BC000129_n311FEIDDocClauVenta, BC000129_n312FEIDDocModVenta,
+         BC000129_n313FEIDDocViaTransp, BC000129_n314FEQRImage, BC000129_n315FEQRImageName, BC000129_n316FEQRImageType,
+         BC000129_n321FEFacturaIdUnico, BC000129_n324FEFacturaSincronizada, BC000129_n340FENroOrdId,
+         BC000129_n341FENroOrdIdEE, BC000129_n344FEFinInterfase, BC000129_n378FEIDUnico,
+         BC000129_n384FERespuestaConfirmada, BC000129_n403FECFRucEmisor, BC000129_n404FECFTipoDocMdte,
+         BC000129_n405FECFPais, BC000129_n406FECFDocMdte, BC000129_n407FECFNombreMdte, BC000129_n420FEPDF,
+         BC000129_n421FEPDFName, BC000129_n422FEPDFType, BC000129_n426FECorreoReceptorPDF,
+         BC000129_n427FECorreoReceptorPDFEnviado, BC000129_n428FECorreoReceptorMailMensajeID,
+         BC000129_n433FETOTMntTotCredFisc, BC000129_n435FEIDDocInfoAdicionalDoc, BC000129_n436FEEMIInfoAdicionalEmisor,
+         BC000129_n493FEFacturaSincornizadaInstalaci, BC000129_n494FECompSolucionado,
+         BC000129_n495FEIDDocOriginalTipoCFE, BC000129_n496FEIDDocOriginalSerie, BC000129_n497FEIDDocOriginalNro,
+         BC000129_n500FECARUCEmisor, BC000129_n501FECATipoDocMdte, BC000129_n502FECAPais, BC000129_n503FECADocMdte,
+         BC000129_n504FECANombreMdte, BC000129_n505FECAEncriptada, BC000129_n512FECertificadoThumbPrint,
+         BC000129_n513FEFacturaEnUso, BC000129_n516FEIDDOCIndIVAalDiaType, BC000129_n517FEIDDOCSecProf,
+         BC000129_n518FEIDDOCIndPagCta3ros, BC000129_n519FEIDDOCIndCobPropia, BC000129_n520FEIDDOCIndPropiedadType,
+         BC000129_n521FEIDDOCTipoDocProp, BC000129_n522FEIDDOCCodPaisProp, BC000129_n523FEIDDOCDocProp,
+         BC000129_n524FEIDDOCDocPropExt, BC000129_n525FEIDDOCRznSocType, BC000129_n527FECAEEspecial,
+         BC000129_n528FECAECausalCAEEsp, BC000129_n542FEFacturaEstacionTrabajo, BC000129_n543FEFacturaUsuarioGenera,
+         BC000129_n571FEIDDocNroInterno, BC000129_n572FEIDDocFchValor, BC000129_n587FEIDDOCIndCompraMEReventa,
+         BC000129_n613FEREPTpoCambio ;
+      private short[] BC000141_A1EmpresaId, BC000141_A4FEIDDocTipoCFE, BC000141_A8FEIDDocTipoTraslado,
+         BC000141_A11FEIDDocMntBruto, BC000141_A12FEIDDocFmaPago, BC000141_A25FERECTipoDocRecep,
+         BC000141_A50FETOTCantLinDet, BC000141_A312FEIDDocModVenta, BC000141_A313FEIDDocViaTransp,
+         BC000141_A404FECFTipoDocMdte, BC000141_A495FEIDDocOriginalTipoCFE, BC000141_A501FECATipoDocMdte,
+         BC000141_A516FEIDDOCIndIVAalDiaType, BC000141_A517FEIDDOCSecProf, BC000141_A518FEIDDOCIndPagCta3ros,
+         BC000141_A519FEIDDOCIndCobPropia, BC000141_A520FEIDDOCIndPropiedadType, BC000141_A521FEIDDOCTipoDocProp,
+         BC000141_A527FECAEEspecial, BC000141_A528FECAECausalCAEEsp, BC000141_A587FEIDDOCIndCompraMEReventa ;
+      private long[] BC000141_A3FECabId, BC000141_A6FEIDDocNro, BC000141_A21FEEMICdgDGISucur, BC000141_A32FERECCP,
+         BC000141_A105FECAEDnro, BC000141_A106FECAEHnro, BC000141_A107FECAENA, BC000141_A157SobreId,
+         BC000141_A236SobreEEId, BC000141_A340FENroOrdId, BC000141_A341FENroOrdIdEE, BC000141_A497FEIDDocOriginalNro,
+         BC000141_A571FEIDDocNroInterno ;
+      private decimal[] BC000141_A35FETOTTpoCambio, BC000141_A36FETOTMntNoGrv, BC000141_A37FETOTMntExpoyAsim,
+         BC000141_A38FETOTMntImpuestoPerc, BC000141_A39FETOTMntIVaenSusp, BC000141_A40FETOTMntNetoIvaTasaMin,
+         BC000141_A41FETOTMntNetoIVATasaBasica, BC000141_A42FETOTMntNetoIVAOtra, BC000141_A43FETOTIVATasaMin,
+         BC000141_A44FETOTIVATasaBasica, BC000141_A45FETOTMntIVATasaMin, BC000141_A46FETOTMntIVATasaBasica,
+         BC000141_A47FETOTMntIVAOtra, BC000141_A48FETOTMntTotal, BC000141_A49FETOTMntTotRetenido,
+         BC000141_A54FETOTMontoNF, BC000141_A55FETOTMntPagar, BC000141_A433FETOTMntTotCredFisc,
+         BC000141_A613FEREPTpoCambio ;
+      private bool[] BC000141_A224FECabAptaResumen, BC000141_A225FECabSuperaTope, BC000141_A310FEFacturaEsExterna,
+         BC000141_A324FEFacturaSincronizada, BC000141_A344FEFinInterfase, BC000141_A384FERespuestaConfirmada,
+         BC000141_A427FECorreoReceptorPDFEnviado, BC000141_A493FEFacturaSincornizadaInstalaci,
+         BC000141_A494FECompSolucionado, BC000141_A513FEFacturaEnUso ;
+      private string[] BC000141_A5FEIDDocSerie, BC000141_A14FEEMIRUCEmisor, BC000141_A15FEEMIRznSoc,
+         BC000141_A16FEEMINomComercial, BC000141_A17FEEMIGiroEmis, BC000141_A19FEEMICorreoEmisor,
+         BC000141_A20FEEMIEmiSucursal, BC000141_A22FEEMIDomFiscal, BC000141_A23FEEMICiudad,
+         BC000141_A24FEEMIDepartamento, BC000141_A26FERECCodPaisRecep, BC000141_A27FERECDocRecep,
+         BC000141_A28FERECRznSocRecep, BC000141_A29FERECDirRecep, BC000141_A30FERECCiudadRecep,
+         BC000141_A31FERECDeptoRecep, BC000141_A33FERECInfoAdicional, BC000141_A34FETOTTpoMoneda,
+         BC000141_A103FECabEstadoFactura, BC000141_A154FEError, BC000141_A156FEXMLFirmadoSinSobre,
+         BC000141_A179FEAdenda, BC000141_A180FECorreoReceptor, BC000141_A209FEXMLFirmadoSinSobreAdenda,
+         BC000141_A231FEHash, BC000141_A232FEEstadoEntreEmpresas, BC000141_A259FEQRLink, BC000141_A296FERECPaisRecep,
+         BC000141_A297FERECLugarDestEnt, BC000141_A298FERECCompraId, BC000141_A311FEIDDocClauVenta,
+         BC000141_A314FEQRImage, BC000141_A315FEQRImageName, BC000141_A316FEQRImageType, BC000141_A321FEFacturaIdUnico,
+         BC000141_A378FEIDUnico, BC000141_A403FECFRucEmisor, BC000141_A405FECFPais, BC000141_A406FECFDocMdte,
+         BC000141_A407FECFNombreMdte, BC000141_A420FEPDF, BC000141_A421FEPDFName, BC000141_A422FEPDFType,
+         BC000141_A426FECorreoReceptorPDF, BC000141_A428FECorreoReceptorMailMensajeID,
+         BC000141_A435FEIDDocInfoAdicionalDoc, BC000141_A436FEEMIInfoAdicionalEmisor, BC000141_A496FEIDDocOriginalSerie,
+         BC000141_A500FECARUCEmisor, BC000141_A502FECAPais, BC000141_A503FECADocMdte, BC000141_A504FECANombreMdte,
+         BC000141_A505FECAEncriptada, BC000141_A512FECertificadoThumbPrint, BC000141_A522FEIDDOCCodPaisProp,
+         BC000141_A523FEIDDOCDocProp, BC000141_A524FEIDDOCDocPropExt, BC000141_A525FEIDDOCRznSocType,
+         BC000141_A542FEFacturaEstacionTrabajo, BC000141_A543FEFacturaUsuarioGenera ;
+      private DateTime[] BC000141_A2FEFechaAlta, BC000141_A7FEIDDocFchEmis, BC000141_A9FEIDDocPeriodoDesde,
+         BC000141_A10FEIDDocPeriodoHasta, BC000141_A13FEIDDocFchVenc, BC000141_A102FECabTmstFirma,
+         BC000141_A104FECabFechaResumen, BC000141_A108FECAEFA, BC000141_A109FECAEFVD, BC000141_A572FEIDDocFchValor ;
+      private bool[] BC000141_n4FEIDDocTipoCFE, BC000141_n5FEIDDocSerie, BC000141_n6FEIDDocNro,
+         BC000141_n7FEIDDocFchEmis, BC000141_n8FEIDDocTipoTraslado, BC000141_n9FEIDDocPeriodoDesde,
+         BC000141_n10FEIDDocPeriodoHasta, BC000141_n11FEIDDocMntBruto, BC000141_n12FEIDDocFmaPago,
+         BC000141_n13FEIDDocFchVenc, BC000141_n14FEEMIRUCEmisor, BC000141_n15FEEMIRznSoc, BC000141_n16FEEMINomComercial,
+         BC000141_n17FEEMIGiroEmis, BC000141_n19FEEMICorreoEmisor, BC000141_n20FEEMIEmiSucursal,
+         BC000141_n21FEEMICdgDGISucur, BC000141_n22FEEMIDomFiscal, BC000141_n23FEEMICiudad,
+         BC000141_n24FEEMIDepartamento, BC000141_n25FERECTipoDocRecep, BC000141_n26FERECCodPaisRecep,
+         BC000141_n27FERECDocRecep, BC000141_n28FERECRznSocRecep, BC000141_n29FERECDirRecep,
+         BC000141_n30FERECCiudadRecep, BC000141_n31FERECDeptoRecep, BC000141_n32FERECCP, BC000141_n33FERECInfoAdicional,
+         BC000141_n34FETOTTpoMoneda, BC000141_n35FETOTTpoCambio, BC000141_n36FETOTMntNoGrv,
+         BC000141_n37FETOTMntExpoyAsim, BC000141_n38FETOTMntImpuestoPerc, BC000141_n39FETOTMntIVaenSusp,
+         BC000141_n40FETOTMntNetoIvaTasaMin, BC000141_n41FETOTMntNetoIVATasaBasica, BC000141_n42FETOTMntNetoIVAOtra,
+         BC000141_n43FETOTIVATasaMin, BC000141_n44FETOTIVATasaBasica, BC000141_n45FETOTMntIVATasaMin,
+         BC000141_n46FETOTMntIVATasaBasica, BC000141_n47FETOTMntIVAOtra, BC000141_n48FETOTMntTotal,
+         BC000141_n49FETOTMntTotRetenido, BC000141_n50FETOTCantLinDet, BC000141_n54FETOTMontoNF,
+         BC000141_n55FETOTMntPagar, BC000141_n102FECabTmstFirma, BC000141_n103FECabEstadoFactura,
+         BC000141_n104FECabFechaResumen, BC000141_n105FECAEDnro, BC000141_n106FECAEHnro, BC000141_n107FECAENA,
+         BC000141_n108FECAEFA, BC000141_n109FECAEFVD, BC000141_n154FEError, BC000141_n156FEXMLFirmadoSinSobre,
+         BC000141_n157SobreId, BC000141_n179FEAdenda, BC000141_n180FECorreoReceptor,
+         BC000141_n209FEXMLFirmadoSinSobreAdenda, BC000141_n224FECabAptaResumen, BC000141_n225FECabSuperaTope,
+         BC000141_n231FEHash, BC000141_n232FEEstadoEntreEmpresas, BC000141_n236SobreEEId, BC000141_n259FEQRLink,
+         BC000141_n296FERECPaisRecep, BC000141_n297FERECLugarDestEnt, BC000141_n298FERECCompraId,
+         BC000141_n310FEFacturaEsExterna, BC000141_n311FEIDDocClauVenta, BC000141_n312FEIDDocModVenta,
+         BC000141_n313FEIDDocViaTransp, BC000141_n314FEQRImage, BC000141_n315FEQRImageName, BC000141_n316FEQRImageType,
+         BC000141_n321FEFacturaIdUnico, BC000141_n324FEFacturaSincronizada, BC000141_n340FENroOrdId,
+         BC000141_n341FENroOrdIdEE, BC000141_n344FEFinInterfase, BC000141_n378FEIDUnico,
+         BC000141_n384FERespuestaConfirmada, BC000141_n403FECFRucEmisor, BC000141_n404FECFTipoDocMdte,
+         BC000141_n405FECFPais, BC000141_n406FECFDocMdte, BC000141_n407FECFNombreMdte, BC000141_n420FEPDF,
+         BC000141_n421FEPDFName, BC000141_n422FEPDFType, BC000141_n426FECorreoReceptorPDF,
+         BC000141_n427FECorreoReceptorPDFEnviado, BC000141_n428FECorreoReceptorMailMensajeID,
+         BC000141_n433FETOTMntTotCredFisc, BC000141_n435FEIDDocInfoAdicionalDoc, BC000141_n436FEEMIInfoAdicionalEmisor,
+         BC000141_n493FEFacturaSincornizadaInstalaci, BC000141_n494FECompSolucionado,
+         BC000141_n495FEIDDocOriginalTipoCFE, BC000141_n496FEIDDocOriginalSerie, BC000141_n497FEIDDocOriginalNro,
+         BC000141_n500FECARUCEmisor, BC000141_n501FECATipoDocMdte, BC000141_n502FECAPais, BC000141_n503FECADocMdte,
+         BC000141_n504FECANombreMdte, BC000141_n505FECAEncriptada, BC000141_n512FECertificadoThumbPrint,
+         BC000141_n513FEFacturaEnUso, BC000141_n516FEIDDOCIndIVAalDiaType, BC000141_n517FEIDDOCSecProf,
+         BC000141_n518FEIDDOCIndPagCta3ros, BC000141_n519FEIDDOCIndCobPropia, BC000141_n520FEIDDOCIndPropiedadType,
+         BC000141_n521FEIDDOCTipoDocProp, BC000141_n522FEIDDOCCodPaisProp, BC000141_n523FEIDDOCDocProp,
+         BC000141_n524FEIDDOCDocPropExt, BC000141_n525FEIDDOCRznSocType, BC000141_n527FECAEEspecial,
+         BC000141_n528FECAECausalCAEEsp, BC000141_n542FEFacturaEstacionTrabajo, BC000141_n543FEFacturaUsuarioGenera,
+         BC000141_n571FEIDDocNroInterno, BC000141_n572FEIDDocFchValor, BC000141_n587FEIDDOCIndCompraMEReventa,
+         BC000141_n613FEREPTpoCambio ;
+      private IDataStoreProvider pr_default ;
    }
+
+   public class facturaelectronica_bc__default : IDataStoreHelper
+   {
+      public CursorDef[] getCursors( )
+      {
+         CursorDef[] def = new CursorDef[40];
+         def[27] = new CursorDef("BC000129", "SELECT * FROM FacturaElectronica WHERE EmpresaId = @EmpresaId AND FEFechaAlta = @FEFechaAlta AND FECabId = @FECabId");
+         def[28] = new CursorDef("BC000130", "SELECT EmpresaId, FEFechaAlta, FECabId FROM FacturaElectronica WHERE EmpresaId = @EmpresaId AND FEFechaAlta = @FEFechaAlta AND FECabId = @FECabId");
+         def[39] = new CursorDef("BC000141", "SELECT * FROM FacturaElectronica WHERE EmpresaId = @EmpresaId AND FEFechaAlta = @FEFechaAlta AND FECabId = @FECabId ORDER BY EmpresaId, FEFechaAlta, FECabId");
+         return def;
+      }
+   }
+
 }
