@@ -44,8 +44,18 @@ namespace GeneXus.Utils
    public interface IGxSilentTrn
    {
       void LoadKey( Object[] obj );
+      void Check( );
+      void SetMode( string lMode );
       string GetMode( );
       short Errors( );
+   }
+
+   public static class StringUtil
+   {
+      public static int StrCmp( string left, string right )
+      {
+         return string.CompareOrdinal(left.TrimEnd(), right.TrimEnd());
+      }
    }
 }
 

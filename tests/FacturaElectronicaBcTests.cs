@@ -67,6 +67,25 @@ public class FacturaElectronicaBcTests : IDisposable
    }
 
    [Fact]
+   public void CheckFindsTheKeyAndPicksTheCheckByMode( )
+   {
+      bc.LoadKey(new Object[] {(short)1, Alta, 8L});
+      bc.Check();
+      Assert.Equal("UPD", bc.GetMode());
+      Assert.Equal(0, bc.Errors());
+      bc.SetMode("INS");
+      bc.Check();
+      Assert.Equal(1, bc.Errors());
+      bc.LoadKey(new Object[] {(short)1, Alta, 9L});
+      bc.Check();
+      Assert.Equal("INS", bc.GetMode());
+      Assert.Equal(0, bc.Errors());
+      bc.SetMode("DLT");
+      bc.Check();
+      Assert.Equal(1, bc.Errors());
+   }
+
+   [Fact]
    public void ScanKeyReadsTheInvoiceThenEndsInTheSameMode( )
    {
       bc.LoadKey(new Object[] {(short)1, Alta, 7L});

@@ -789,6 +789,44 @@ namespace GeneXus.Programs {
          }
       }
 
+      public void Check( )
+      {
+         AnyError = 0;
+         GetKey0173( ) ;
+         if ( RcdFound73 == 1 )
+         {
+            if ( StringUtil.StrCmp(Gx_mode, "INS") == 0 )
+            {
+               AnyError = 1;
+            }
+            else if ( StringUtil.StrCmp(Gx_mode, "DLT") == 0 )
+            {
+               delete_Check( ) ;
+            }
+            else
+            {
+               Gx_mode = "UPD";
+               update_Check( ) ;
+            }
+         }
+         else
+         {
+            if ( StringUtil.StrCmp(Gx_mode, "INS") == 0 )
+            {
+               insert_Check( ) ;
+            }
+            else
+            {
+               AnyError = 1;
+            }
+         }
+      }
+
+      public void SetMode( string lMode )
+      {
+         Gx_mode = lMode;
+      }
+
       public string GetMode( )
       {
          return Gx_mode ;
