@@ -73,6 +73,10 @@ public class FacturaElectronicaBcTests : IDisposable
       bc.Check();
       Assert.Equal("UPD", bc.GetMode());
       Assert.Equal(0, bc.Errors());
+      bc.SetMode("DLT");
+      bc.Check();
+      Assert.Equal("DLT", bc.GetMode());
+      Assert.Equal(0, bc.Errors());
       bc.SetMode("INS");
       bc.Check();
       Assert.Equal(1, bc.Errors());
