@@ -19,8 +19,8 @@ public class FacturaElectronicaBcTests : IDisposable
          connection.Open();
          SqliteCommand command = connection.CreateCommand();
          command.CommandText = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "facturaelectronica.sql")) +
-            "INSERT INTO FacturaElectronica (EmpresaId, FEFechaAlta, FECabId, FEEMIRznSoc, FETOTMntTotal, FECabAptaResumen, FEQRImageName)" +
-            " VALUES (1, '2026-01-05', 7, 'Primera SA', 10, 0, 'qr7.png'), (1, '2026-01-05', 8, 'Segunda SRL', 1234.5, 1, 'qr8.png');";
+            "INSERT INTO FacturaElectronica (EmpresaId, FEFechaAlta, FECabId, FEEMIRznSoc, FETOTMntTotal, FECabAptaResumen, FEQRImageName, FEQRImageType)" +
+            " VALUES (1, '2026-01-05', 7, 'Primera SA', 10, 0, 'qr7.png', 'png'), (1, '2026-01-05', 8, 'Segunda SRL', 1234.5, 1, 'qr8.png', 'png');";
          command.ExecuteNonQuery();
       }
       bc = new facturaelectronica_bc(new GxContext("Data Source=" + file));
@@ -51,7 +51,8 @@ public class FacturaElectronicaBcTests : IDisposable
       Assert.Equal(1234.5m, Field("A48FETOTMntTotal"));
       Assert.Equal(true, Field("A224FECabAptaResumen"));
       Assert.Equal(true, Field("n5FEIDDocSerie"));
-      Assert.Equal("qr8.png", Field("A314FEQRImage_Filetype"));
+      Assert.Equal("png", Field("A314FEQRImage_Filetype"));
+      Assert.Equal("qr8.png", Field("A314FEQRImage_Filename"));
    }
 
    [Fact]
@@ -96,6 +97,8 @@ public class FacturaElectronicaBcTests : IDisposable
       bc.ScanKeyStart0173();
       Assert.Equal((short)1, Field("RcdFound73"));
       Assert.Equal("Primera SA", Field("A15FEEMIRznSoc"));
+      Assert.Equal("png", Field("A314FEQRImage_Filetype"));
+      Assert.Equal("qr7.png", Field("A314FEQRImage_Filename"));
       Call("ScanKeyNext0173");
       Assert.Equal((short)0, Field("RcdFound73"));
       Assert.Equal("UPD", bc.GetMode());
